@@ -15,7 +15,7 @@ public class WaveFormTest : MonoBehaviour {
 	
     public void WaveForm()
     {
-        resolution = audio.clip.frequency / resolution;
+        int resolution = audio.clip.frequency / this.resolution;
         samples = new float[audio.clip.samples * audio.clip.channels];
 
         audio.clip.GetData(samples, 0);
