@@ -96,7 +96,14 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
-            Run(line.Trim());
+            try
+            {
+                Run(line.Trim());
+            }
+            catch (Exception e)     //as Unity's console, an exception in a button's script is logged and the app goes on
+            {
+                Debug.Log(e.GetType().Name + ": " + e.Message);
+            }
             Engine.Frame();
             Show();
         }

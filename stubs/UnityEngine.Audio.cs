@@ -53,7 +53,7 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup;
         private float? playedAt;
 
-        public bool isPlaying => playedAt.HasValue && Time.time - playedAt < clip.length / Math.Abs(pitch);
+        public bool isPlaying => playedAt.HasValue && clip != null && Time.time - playedAt < clip.length / Math.Abs(pitch);
 
         public void Play()
         {
