@@ -122,11 +122,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs a coroutine up to its next yield; it goes on a frame later, or once a yielded WWW is done.
+        /// Runs a coroutine up to its next yield; it goes on a frame later (a WWW is done at once, so a yielded one waits no longer).
         /// </summary>
         internal static void Resume(IEnumerator routine)
         {
-            if ((routine.Current is WWW www && !www.isDone) || routine.MoveNext())
+            if (routine.MoveNext())
             {
                 Later(Time.time + FrameTime, () => Resume(routine));
             }
