@@ -267,7 +267,10 @@ public class VoiceChanger : MonoBehaviour {
         for (int i = 0; i < _sampleWindow; ++i) //for each sample window
         {
             temp = waveData[i] * waveData[i];   //square the sample
-            levelMax = temp;                    //keep the last squared sample
+            if (levelMax < temp)                //keep the loudest squared sample
+            {
+                levelMax = temp;
+            }
         }
 
         return levelMax;
