@@ -69,7 +69,7 @@ public class VoiceChanger : MonoBehaviour {
     /// <summary>
     /// The duration of the audio clip playted to the listener.
     /// </summary>
-    private int timeSinceRecordStarted;
+    private float timeSinceRecordStarted;
 
     /// <summary>
     /// A helper variable.
@@ -217,7 +217,7 @@ public class VoiceChanger : MonoBehaviour {
         {
             Microphone.End(string.Empty);                       //stop recording
             recording = false;
-            timeSinceRecordStarted = (int) tmpTime;
+            timeSinceRecordStarted = tmpTime;
             timeOfAudio = tmpTime;
             tmpTime = 0;
 

@@ -70,7 +70,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void RecordCountsTheSecondsFollowsTheLevelAndKeepsTheWholeSecondsRecorded()
+    public void RecordCountsTheSecondsFollowsTheLevelAndKeepsAllTheTimeRecorded()
     {
         voice.StartRecording();
         Frames(0.5f);
@@ -84,7 +84,7 @@ public class JobTests : IDisposable
 
         GameManager.instance.StopTalk();
         Assert.False(voice.stopRecord.interactable);
-        Assert.Equal(Enumerable.Range(0, 2 * 44100).Select(Input), Samples(voice.audio.clip));
+        Assert.Equal(Enumerable.Range(0, 2 * 44100 + 44100 / 2).Select(Input), Samples(voice.audio.clip));
     }
 
     [Fact]
@@ -92,7 +92,7 @@ public class JobTests : IDisposable
     {
         voice.StartRecording();
         Frames(31);
-        Assert.Equal(30, voice.audio.clip.length);
+        Assert.Equal(30 + Engine.FrameTime, voice.audio.clip.length, 4);
         Assert.Equal(300, voice.circles.GetComponent<RectTransform>().sizeDelta.x);
         Assert.Equal(400, voice.circles2.GetComponent<RectTransform>().sizeDelta.x);
 
@@ -103,12 +103,12 @@ public class JobTests : IDisposable
         voice.StartRecording();
         Frames(1.5f);
         Engine.Focus(false);
-        Assert.Equal(1, voice.audio.clip.length);
+        Assert.Equal(1.5f, voice.audio.clip.length);
 
         voice.StartRecording();
         Frames(2.5f);
         Engine.Quit();
-        Assert.Equal(2, voice.audio.clip.length);
+        Assert.Equal(2.5f, voice.audio.clip.length);
     }
 
     [Fact]
