@@ -361,5 +361,6 @@ public class SavesManager : MonoBehaviour
         }
         Debug.Log(www.error);
         VoiceChanger.instance.audio.clip = www.GetAudioClip(false, false, AudioType.WAV);
+        www.Dispose();
     }
 }

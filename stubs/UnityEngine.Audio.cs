@@ -113,9 +113,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Reads a file:// url at once; GetAudioClip decodes it as a WAV file.
+    /// Reads a file:// url at once; GetAudioClip decodes it as a WAV file. It holds nothing to release on Dispose.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         private readonly AudioClip clip;
         public readonly bool isDone = true;
@@ -136,6 +136,10 @@ namespace UnityEngine
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             return clip;
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
